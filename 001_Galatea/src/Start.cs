@@ -1,0 +1,13 @@
+using System;
+
+namespace Galatea
+{
+    static class Start
+    {
+        [STAThread]
+        static void Main()
+        {
+            new Program().Main();
+        }
+    }
+}
