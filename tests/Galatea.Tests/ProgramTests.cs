@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -60,15 +61,15 @@ namespace Galatea.Tests
             ui.Start();
             Assert.True(SpinWait.SpinUntil(() => program.MainWindow != null && program.MainWindow.IsHandleCreated, 20000));
 
-            string text = (string)program.MainWindow.Invoke(new Func<string>(() =>
+            object[] lines = (object[])program.MainWindow.Invoke(new Func<object[]>(() =>
             {
                 TestPlugin.Host.WriteToConsole("hello from a plug-in");
-                return program.MainWindow.console.Text;
+                return program.MainWindow.console.Items.Cast<object>().ToArray();
             }));
             program.MainWindow.Invoke(new Action(program.MainWindow.Close));
             ui.Join();
 
-            Assert.Contains("hello from a plug-in", text);
+            Assert.Equal(new object[] { "hello from a plug-in" }, lines);
         }
     }
 }

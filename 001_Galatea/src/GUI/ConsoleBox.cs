@@ -1,23 +1,15 @@
-using System;
 using System.Windows.Forms;
 
 namespace Galatea.GUI
 {
     /// <summary>
-    /// The main window's console: a read-only text box that lines are added to.
+    /// The main window's console: a list that each printed line is added to, the newest shown.
     /// </summary>
-    public class ConsoleBox : TextBox
+    public class ConsoleBox : ListBox
     {
-        public ConsoleBox()
-        {
-            this.Multiline = true;
-            this.ReadOnly = true;
-            this.ScrollBars = ScrollBars.Vertical;
-        }
-
         public void PrintLine(string text)
         {
-            this.AppendText(text + Environment.NewLine);
+            this.TopIndex = this.Items.Add(text);
         }
     }
 }
