@@ -86,6 +86,13 @@ namespace SYRIRIA
                 uint frozen;        /* Whether the table is frozen.  */
             }
 
+            /// <summary>
+            /// libbfd's section, relocation and symbol; only passed through, no member is read.
+            /// </summary>
+            public struct asection { }
+            public struct arelent { }
+            public struct asymbol { }
+
             // functions
             [DllImport("libbfd.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern IntPtr bfd_openr(string path, string target);

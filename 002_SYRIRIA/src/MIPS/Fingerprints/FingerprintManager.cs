@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Collections;
 
 
-using System.Data.SqlClient;
 using System.Data.SQLite;
 
 namespace SYRIRIA.MIPS.Fingerprints

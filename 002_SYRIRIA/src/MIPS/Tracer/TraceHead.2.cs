@@ -1,7 +1,6 @@
 using System;
 
 using SYRIRIA.MIPS.ISA;
-using SYRIRIA.N64.Memory;
 using SYRIRIA.Elf;
 using SYRIRIA.MIPS.Tracer;
 
@@ -128,7 +127,7 @@ namespace SYRIRIA.MIPS.Tracer
 				Function.AddSubCall( target );	
 				
 				Symbol sym = Tracer.AddFunctionSymbol(target);
-				Relocation relo = new Relocation((uint)RelocationTypes.R_MIPS_26,PC,sym.Name);
+				Relocation relo = new Relocation((uint)ABI.Relocations.R_MIPS_26,PC,sym.Name);
 				Tracer.AddRelocation(relo,sym);
 		}
 		
@@ -144,7 +143,7 @@ namespace SYRIRIA.MIPS.Tracer
 			Function.AddBranchTarget( target );
 			
 			Symbol sym = Tracer.AddBranchSymbol(target);
-			Relocation relo = new Relocation((uint)RelocationTypes.R_MIPS_26,PC,sym.Name);
+			Relocation relo = new Relocation((uint)ABI.Relocations.R_MIPS_26,PC,sym.Name);
 			Tracer.AddRelocation(relo,sym);
 		}
 		

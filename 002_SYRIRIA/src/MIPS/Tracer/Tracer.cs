@@ -386,27 +386,27 @@ namespace SYRIRIA.MIPS.Tracer
        
         public SYRIRIA.Elf.Symbol AddFunctionSymbol(uint address)
         {
-            SYRIRIA.Elf.Symbol sym = new SYRIRIA.Elf.Symbol(address, string.Format("func_{0:X8}", address), (uint)SymbolType.FUNC);
+            SYRIRIA.Elf.Symbol sym = new SYRIRIA.Elf.Symbol(address, string.Format("func_{0:X8}", address), SYRIRIA.Elf.Symbol.FlagValues.IsFunction);
 			// Addresses outside the image are marked external, so the output can refer to them
 			// without defining them.
 			if(!IsWithinImage(address))
-				sym.Flags |= (uint)SymbolFlags.EXTERNAL;
+				sym.Flags |= SYRIRIA.Elf.Symbol.FlagValues.IsExternal;
             symbols.Add(sym);
             return sym;
         }
 
         public SYRIRIA.Elf.Symbol AddFunctionSymbol(uint address, string name)
         {
-            SYRIRIA.Elf.Symbol sym = new SYRIRIA.Elf.Symbol(address, name, (uint)SymbolType.OBJECT);
+            SYRIRIA.Elf.Symbol sym = new SYRIRIA.Elf.Symbol(address, name, 0);
 			if(!IsWithinImage(address))
-				sym.Flags |= (uint)SymbolFlags.EXTERNAL;
+				sym.Flags |= SYRIRIA.Elf.Symbol.FlagValues.IsExternal;
             symbols.Add(sym);
             return sym;
         }
         
         public SYRIRIA.Elf.Symbol AddBranchSymbol(uint address)
         {
-            SYRIRIA.Elf.Symbol sym = new SYRIRIA.Elf.Symbol(address, string.Format("$L{0:X8}", address), (uint)SymbolType.LABEL);
+            SYRIRIA.Elf.Symbol sym = new SYRIRIA.Elf.Symbol(address, string.Format("$L{0:X8}", address), SYRIRIA.Elf.Symbol.FlagValues.IsAuto);
             symbols.Add(sym);
             return sym;
         }
@@ -420,7 +420,7 @@ namespace SYRIRIA.MIPS.Tracer
         
         public SYRIRIA.Elf.Symbol AddReferenceSymbol(uint address)
         {
-            SYRIRIA.Elf.Symbol sym = new SYRIRIA.Elf.Symbol(address, string.Format("data_{0:X8}", address), (uint)SymbolType.DATA);
+            SYRIRIA.Elf.Symbol sym = new SYRIRIA.Elf.Symbol(address, string.Format("data_{0:X8}", address), SYRIRIA.Elf.Symbol.FlagValues.IsAuto);
             symbols.Add(sym);
             return sym;
         }
@@ -431,9 +431,9 @@ namespace SYRIRIA.MIPS.Tracer
         /// </summary>
         public void AddHiLoPair(uint address, uint hiaddr, uint loaddr)
         {
-        	SYRIRIA.Elf.Symbol sym = new SYRIRIA.Elf.Symbol(address, string.Format("data_{0:X8}", address), (uint)SymbolType.DATA);
-        	SYRIRIA.Elf.Relocation rhi = new SYRIRIA.Elf.Relocation((uint)RelocationType.R_MIPS_HI16, hiaddr, sym.Name);
-        	SYRIRIA.Elf.Relocation rlo = new SYRIRIA.Elf.Relocation((uint)RelocationType.R_MIPS_LO16, loaddr, sym.Name);
+        	SYRIRIA.Elf.Symbol sym = new SYRIRIA.Elf.Symbol(address, string.Format("data_{0:X8}", address), SYRIRIA.Elf.Symbol.FlagValues.IsAuto);
+        	SYRIRIA.Elf.Relocation rhi = new SYRIRIA.Elf.Relocation((uint)ABI.Relocations.R_MIPS_HI16, hiaddr, sym.Name);
+        	SYRIRIA.Elf.Relocation rlo = new SYRIRIA.Elf.Relocation((uint)ABI.Relocations.R_MIPS_LO16, loaddr, sym.Name);
 
         	relocations.Add(hiaddr, rhi);
         	relocations.Add(loaddr, rlo);
@@ -513,7 +513,7 @@ namespace SYRIRIA.MIPS.Tracer
         		}
         		catch(System.Collections.Generic.KeyNotFoundException)
         		{
-        			symbols.Add(new SYRIRIA.Elf.Symbol(fn.AddressStart, string.Format("func_{0:X8}", fn.AddressStart), (uint)SymbolType.FUNC));
+        			symbols.Add(new SYRIRIA.Elf.Symbol(fn.AddressStart, string.Format("func_{0:X8}", fn.AddressStart), SYRIRIA.Elf.Symbol.FlagValues.IsFunction));
         		}
         	}
         }
@@ -527,7 +527,7 @@ namespace SYRIRIA.MIPS.Tracer
         	{
         		if(symbols.GetByAddress(fn.AddressStart) == null)
         		{
-        			sym = new SYRIRIA.Elf.Symbol(fn.AddressStart, string.Format("func_{0:X8}", fn.AddressStart), (uint)SymbolType.FUNC);
+        			sym = new SYRIRIA.Elf.Symbol(fn.AddressStart, string.Format("func_{0:X8}", fn.AddressStart), SYRIRIA.Elf.Symbol.FlagValues.IsFunction);
         			symbols.Add(sym);
         		}
         	}
@@ -571,7 +571,7 @@ namespace SYRIRIA.MIPS.Tracer
         	uint eff_ea = 0x0;
 
 			// A store of RA is recorded as the return-address save slot, not as a data store.
-			if(insn.RT == (uint)MipsRegister.RA)
+			if(insn.RT == (uint)RegShorthand.RA)
 			{
 				head.Function.Stack.NoteWriteRA((short)insn.Immediate, head.PC, insn);
 			}
@@ -586,7 +586,7 @@ namespace SYRIRIA.MIPS.Tracer
 			
 			// A store relative to SP is recorded as a register saved at that frame offset. An RA
 			// store goes to both the RA save and this record.
-			if(insn.Base == (uint)MipsRegister.SP)
+			if(insn.Base == (uint)RegShorthand.SP)
 			{
 				head.Function.Stack.NoteWriteReg((short)insn.Immediate, (int)insn.RT, head);
 			}
@@ -600,7 +600,7 @@ namespace SYRIRIA.MIPS.Tracer
         {
         	uint eff_ea = 0x0;
         	
-			if(insn.RT == (uint)MipsRegister.RA)
+			if(insn.RT == (uint)RegShorthand.RA)
 			{
 				head.Function.Stack.NoteReadRA((short)insn.Immediate, head.PC, insn);
 			}
@@ -685,7 +685,7 @@ namespace SYRIRIA.MIPS.Tracer
 			// An SP-to-SP adjustment is handed to the stack tracker as a frame allocation or
 			// release. SP is not tracked as a register value here, so no reference pair is ever
 			// built from it.
-			if(insn.RS == (uint)MipsRegister.SP && insn.RT == (uint)MipsRegister.SP)
+			if(insn.RS == (uint)RegShorthand.SP && insn.RT == (uint)RegShorthand.SP)
 			{
 				short adj = (short)insn.Immediate;
 				head.Function.Stack.StackRequest(adj, head.PC, insn);
@@ -740,11 +740,11 @@ namespace SYRIRIA.MIPS.Tracer
         	if(!head.ProcessDelaySlot())
         		return false;
         	
-        	head.Regs.ReadyGprOperation((uint)MipsRegister.RA, insn, InsnID.JAL, RegisterState.Defined, RegUse.Write);
+        	head.Regs.ReadyGprOperation((uint)RegShorthand.RA, insn, InsnID.JAL, RegisterState.Defined, RegUse.Write);
         	// The return address is the instruction after the delay slot, which is PC + 8. The
         	// delay slot is processed first, so a failing slot stops the trace before any register
         	// is changed.
-        	head.Regs.gpr[(uint)MipsRegister.RA].Value = head.PC + 8;
+        	head.Regs.gpr[(uint)RegShorthand.RA].Value = head.PC + 8;
         	// A J-type target holds only the low 28 bits. The top bits come from the current PC
         	// segment. For example, target 0x00801234 in segment 0x80000000 calls 0x80801234.
         	head.NoteFunctionCall(insn.Target | head.PcSegment);
@@ -781,7 +781,7 @@ namespace SYRIRIA.MIPS.Tracer
         	
         	// Only jr ra ends the function. A jump through any other register, such as a jump
         	// table, lets the trace continue.
-        	if(insn.RS == (uint)MipsRegister.RA)
+        	if(insn.RS == (uint)RegShorthand.RA)
         	{
         		head.Function.AddReturnAddress(head.PC);
         		keep_going = false;

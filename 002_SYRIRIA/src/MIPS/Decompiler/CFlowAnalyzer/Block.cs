@@ -140,20 +140,30 @@ namespace SYRIRIA.MIPS.Decompiler.CFlowAnalyzer
                 if (i.IsBlock)
                 {
                     ret += StringBlock(i.EntityBlock, indent + 4, d);
+                    // j steps past the instructions the child block holds, so the instructions
+                    // after it are disassembled at their own addresses.
+                    j += 4 * CountInstructions(i.EntityBlock);
                 }
                 else
                 {
-                    // j grows by 4 for every entity, child blocks included, so an instruction at
-                    // index 2 after a child block at index 1 is disassembled at OffsetStart + 8.
                     DisassemblerOutput o = d.Disassemble((uint)(b.OffsetStart + j), i.EntityInstruction);
                     // The mnemonic is left-aligned in 12 columns, with the operands after it.
                     ret += "".PadLeft(indent) + String.Format("{0,-12}{1}", o.Opcode, o.Operands) + Environment.NewLine;
+                    j += 4;
                 }
-                j += 4;
             }
             // Each block's text starts and ends with a newline, so nested blocks are set off by
             // blank lines.
             return ret + Environment.NewLine;
+        }
+        private static int CountInstructions(Block b)
+        {
+            int n = 0;
+            foreach (BlockEntity i in b.Entities)
+            {
+                n += i.IsBlock ? CountInstructions(i.EntityBlock) : 1;
+            }
+            return n;
         }
     }
 }
