@@ -81,8 +81,8 @@ namespace SYRIRIA.MIPS.Tracer
 			ops_main[0x02] = new InstructionHandler(J);
 			ops_main[0x03] = new InstructionHandler(JAL);
 			ops_main[0x04] = new InstructionHandler(BEQ);
-			ops_main[0x05] = new InstructionHandler(Unhandled);
-			ops_main[0x06] = new InstructionHandler(Unhandled);
+			ops_main[0x05] = new InstructionHandler(BNE);
+			ops_main[0x06] = new InstructionHandler(BLEZ);
 			ops_main[0x07] = new InstructionHandler(Unhandled);
 			ops_main[0x08] = new InstructionHandler(ADDI);
 			ops_main[0x09] = new InstructionHandler(ADDIU);
@@ -211,7 +211,7 @@ namespace SYRIRIA.MIPS.Tracer
 			ops_special[0x3F] = new InstructionHandler(Unhandled);
 			
 			ops_regimm[0x00] = new InstructionHandler(Unhandled);
-			ops_regimm[0x01] = new InstructionHandler(Unhandled);
+			ops_regimm[0x01] = new InstructionHandler(BGEZ);
 			ops_regimm[0x02] = new InstructionHandler(Unhandled);
 			ops_regimm[0x03] = new InstructionHandler(Unhandled);
 			ops_regimm[0x04] = new InstructionHandler(Unhandled);
