@@ -109,9 +109,9 @@ namespace SYRIRIA.MIPS.Fingerprints
 				Instruction compareInsn = new Instruction(data, offset);
 				// The buffer word is ANDed with its mask and must then equal the stored word
 				// exactly; mask 0xFC000000, for example, keeps only the top six bits.
-				uint loWordCmp = (uint)compareInsn & masks[i];
-				uint hiWord = (uint)insns[i];
-				uint mask = masks[i];
+				uint loWordCmp = (uint)compareInsn & masks[i / 4];
+				uint hiWord = (uint)insns[i / 4];
+				uint mask = masks[i / 4];
 				
 				if ( loWordCmp != hiWord)
 					return false;

@@ -55,8 +55,8 @@ namespace SYRIRIA.MIPS.Fingerprints
                     fps.GetInt32(6),
                     fps.GetString(7),
                     fps.GetString(8),
-                    instruction_stream,
-                    reloctab_bitmask
+                    reloctab_bitmask,
+                    instruction_stream
                 );
 
 
@@ -108,9 +108,70 @@ namespace SYRIRIA.MIPS.Fingerprints
             this.LoadFromFile(_path);
         }
 
+        /// <summary>
+        /// Writes the fp, reloc and list tables in the column order LoadFromFile reads, creating
+        /// them where the file has none; rows already there under a saved MD5 are replaced.
+        /// </summary>
         public void SaveToFile(string path)
         {
+            conn = new SQLiteConnection("URI=file:" + path);
+            conn.Open();
 
+            Execute("CREATE TABLE IF NOT EXISTS fp (fp_id INTEGER PRIMARY KEY, fp_import_id INTEGER, fp_relocation_count INTEGER, fp_comment TEXT, fp_source TEXT, fp_md5 TEXT, fp_length INTEGER, fp_disassembly TEXT, fp_c_compare_func TEXT, fp_instructions BLOB, fp_masks BLOB);");
+            Execute("CREATE TABLE IF NOT EXISTS reloc (reloc_id INTEGER PRIMARY KEY, reloc_md5 TEXT, reloc_index INTEGER, reloc_type INTEGER, reloc_target INTEGER, reloc_location INTEGER, reloc_symbol TEXT);");
+            Execute("CREATE TABLE IF NOT EXISTS list (list_name TEXT, list_md5 TEXT);");
+
+            SQLiteTransaction transaction = conn.BeginTransaction();
+            foreach (Fingerprint f in fingerprints.Values)
+            {
+                Execute("DELETE FROM fp WHERE fp_md5 = @md5;", "@md5", f.Md5);
+                Execute("DELETE FROM reloc WHERE reloc_md5 = @md5;", "@md5", f.Md5);
+                Execute("DELETE FROM list WHERE list_md5 = @md5;", "@md5", f.Md5);
+
+                byte[] instruction_stream = new byte[f.Length];
+                byte[] reloctab_bitmask = new byte[f.Length];
+                for (int i = 0; i < f.Length; i += 4)
+                {
+                    for (int b = 0; b < 4; b++)
+                    {
+                        instruction_stream[i + b] = (byte)((uint)f.Instructions[i / 4] >> (24 - 8 * b));
+                        reloctab_bitmask[i + b] = (byte)(f.Masks[i / 4] >> (24 - 8 * b));
+                    }
+                }
+
+                Execute("INSERT INTO fp VALUES (NULL, 0, @rc, @cmt, @src, @md5, @len, @disa, '', @insn, @msks);",
+                    "@rc", f.RelocationCount, "@cmt", f.Comment ?? "", "@src", f.Source ?? "", "@md5", f.Md5,
+                    "@len", f.Length, "@disa", f.Disassembly ?? "", "@insn", instruction_stream, "@msks", reloctab_bitmask);
+
+                for (int i = 0; i < f.Relocations.Count; i++)
+                {
+                    Elf.Relocation rel = f.Relocations[i];
+                    Execute("INSERT INTO reloc VALUES (NULL, @md5, @index, @type, @target, @location, @symbol);",
+                        "@md5", f.Md5, "@index", i, "@type", rel.Type, "@target", rel.Target, "@location", rel.Location, "@symbol", rel.Symbol ?? "");
+                }
+
+                foreach (string name in f.Names)
+                {
+                    Execute("INSERT INTO list VALUES (@name, @md5);", "@name", name, "@md5", f.Md5);
+                }
+            }
+            transaction.Commit();
+
+            conn.Close();
+        }
+
+        /// <summary>
+        /// Runs one statement on the open connection, its values bound as name and value pairs.
+        /// </summary>
+        private void Execute(string text, params object[] parameters)
+        {
+            SQLiteCommand cmd = conn.CreateCommand();
+            cmd.CommandText = text;
+            for (int i = 0; i < parameters.Length; i += 2)
+            {
+                cmd.Parameters.AddWithValue((string)parameters[i], parameters[i + 1]);
+            }
+            cmd.ExecuteNonQuery();
         }
 
         public void SaveToFile()

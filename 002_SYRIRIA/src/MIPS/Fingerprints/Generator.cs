@@ -99,6 +99,7 @@ namespace SYRIRIA.MIPS.Fingerprints
                     // Length is in bytes, four per normalised instruction.
                     fp.Length = neutral.Count * 4;
                     fp.Instructions = neutral.ToArray();
+                    fp.Masks = output.Masks;
                     fp.Md5 = md5;
                     fp.Names.Add(name);
                     manager.Fingerprints.Add(fp.Md5, fp);

@@ -20,6 +20,8 @@ namespace SYRIRIA.MIPS.PdcNeutralizer {
     /// </summary>
     public class Neutralizer {
         /// <summary>
+        /// The mask that neutralizing applied to each word: all ones where it is untouched,
+        /// 0xFFFF0000 where its low half was cleared, 0xFC000000 where its jump target was.
         /// Sized to the input count by Reset. Neutralize copies its leading entries into the
         /// output.
         /// </summary>
@@ -54,6 +56,7 @@ namespace SYRIRIA.MIPS.PdcNeutralizer {
                 // 0x24840000, leaving only the opcodes and registers.
                 input[lui_index[current.RS]].Word &= 0xFFFF0000;
                 current.Word &= 0xFFFF0000;
+                masks[lui_index[current.RS]] = masks[index] = 0xFFFF0000;
             }
             // This runs after the check, so ADDIU with rs equal to rt still consumes the pair
             // before the destination's pairing is dropped.
@@ -64,6 +67,7 @@ namespace SYRIRIA.MIPS.PdcNeutralizer {
             if (have_lui[current.Base]) {
                 input[lui_index[current.Base]].Word &= 0xFFFF0000;
                 current.Word &= 0xFFFF0000;
+                masks[lui_index[current.Base]] = masks[index] = 0xFFFF0000;
             }
             // This also clears the pairing for RT, so later users of that register are left
             // unmasked.
@@ -73,6 +77,7 @@ namespace SYRIRIA.MIPS.PdcNeutralizer {
         private void Jump() {
             // Only J and JAL come here. Branches and register jumps keep their bits.
             current.TargetRaw = 0;
+            masks[index] = 0xFC000000;
         }
 
         private void RemoveVolatiles() {
@@ -110,6 +115,9 @@ namespace SYRIRIA.MIPS.PdcNeutralizer {
             System.Array.Clear(have_lui, 0, 32);
             System.Array.Clear(lui_index, 0, 32);
             this.masks = new uint[input.Count];
+            for (int i = 0; i < masks.Length; i++) {
+                masks[i] = 0xFFFFFFFF;
+            }
         }
 
         public void SetInput(byte[] bytes, int offset) {
