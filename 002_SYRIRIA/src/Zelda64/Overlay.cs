@@ -127,9 +127,10 @@ namespace SYRIRIA.Zelda64
 
                 if (fixup == 5) // R_MIPS_HI16:
                 {
-                    // HI16 only records the immediate and location under the instruction's RT
-                    // register; nothing is emitted until the matching LO16.
-                    hi_16_value[w.RT] = w.Immediate;
+                    // HI16 only records the upper half it loads (the immediate shifted left 16, as
+                    // LUI does) and its location under the instruction's RT register; nothing is
+                    // emitted until the matching LO16.
+                    hi_16_value[w.RT] = w.Immediate << 16;
                     hi_16_address[w.RT] = sym;
                 }
                 else if (fixup == 6 && hi_16_value[w.RT] != 0)
