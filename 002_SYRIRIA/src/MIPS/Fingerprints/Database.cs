@@ -508,14 +508,5 @@ namespace SYRIRIA.MIPS.Fingerprints
 			
 			reader.Close();
 		}
-		
-		/// <summary>
-		/// The connection closes only when the finalizer runs, because this class offers no
-		/// explicit close.
-		/// </summary>
-		~Database()
-		{
-			_connection.Close();
-		}
 	}
 }
