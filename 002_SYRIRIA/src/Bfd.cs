@@ -135,12 +135,14 @@ namespace SYRIRIA
         {
             // Opens the file read-only; target names the binary format libbfd should use for it.
             IntPtr bfdptr = BfdWrapper.bfd_openr(path, target);
+            if (bfdptr == IntPtr.Zero)
+                Exception();
             // Copies the native structure into a managed value, so later changes libbfd makes on
             // its side do not show in this copy.
             object ob = Marshal.PtrToStructure(bfdptr, typeof(BfdWrapper.Bfd));
-            // Reads characters from the filename pointer up to the first zero character; this
+            // Reads the C string's bytes from the filename pointer up to the first zero byte; this
             // pointer dereference is why the constructor is marked unsafe.
-            string s = new string((char*)((BfdWrapper.Bfd)ob).filename);
+            string s = new string((sbyte*)((BfdWrapper.Bfd)ob).filename);
             Console.WriteLine(s);
         }
 
