@@ -105,7 +105,7 @@ namespace SYRIRIA.MIPS.Disassembler
                 case Ops.Main.CACHE:
                     return Hex(I.RT) + ", " + Signed(I.Immediate) + "(" + Gpr(I.Base) + ")";
             }
-            // The rest of the immediate forms: arithmetic below 0x20, loads and stores above.
+            // The rest of the immediate forms: arithmetic below LDL (0x1A), loads and stores from it on.
             if (I.Opcode < 0x1A)
                 return Gpr(I.RT) + ", " + Gpr(I.RS) + ", " + Signed(I.Immediate);
             return Gpr(I.RT) + ", " + Signed(I.Immediate) + "(" + Gpr(I.Base) + ")";
