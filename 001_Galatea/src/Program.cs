@@ -19,7 +19,7 @@ namespace Galatea
         #region Implement IGalateaHost Interface
 
         /// <summary>
-        /// Requires mainWindow to be set, which happens only after LoadPlugins has finished.
+        /// Requires mainWindow to be set; Main creates it before LoadPlugins runs.
         /// </summary>
         public void WriteToConsole(string text)
         {
@@ -117,11 +117,11 @@ namespace Galatea
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            // Runs before the window exists, so plugins are initialized while mainWindow is still
-            // null.
+            this.mainWindow = new MainWindow(this);
+
+            // The window exists first, so plugins may write to the console while they initialize.
             this.LoadPlugins();
 
-            this.mainWindow = new MainWindow(this);
             this.mainWindow.GUI_Plugins();
             Application.Run(this.mainWindow);
         }

@@ -12,10 +12,16 @@ namespace Galatea.Tests
     public class TestPlugin : IGalateaPlugin
     {
         public static IGalateaHost Host;
+        /// <summary>
+        /// When set, Initialize writes it to the host's console.
+        /// </summary>
+        public static string Line;
 
         public void Initialize(IGalateaHost host)
         {
             Host = host;
+            if (Line != null)
+                host.WriteToConsole(Line);
         }
     }
 
@@ -32,6 +38,7 @@ namespace Galatea.Tests
             File.Copy(typeof(FactAttribute).Assembly.Location, Path.Combine(plugins, "NoPlugin.dll"));
             Directory.SetCurrentDirectory(_directory);
             TestPlugin.Host = null;
+            TestPlugin.Line = null;
         }
 
         public void Dispose()
@@ -56,6 +63,7 @@ namespace Galatea.Tests
         public void Main_OpensWindow_WherePluginTextShowsInConsole()
         {
             Program program = new Program();
+            TestPlugin.Line = "written while initializing";
             Thread ui = new Thread(program.Main);
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
@@ -69,7 +77,7 @@ namespace Galatea.Tests
             program.MainWindow.Invoke(new Action(program.MainWindow.Close));
             ui.Join();
 
-            Assert.Equal(new object[] { "hello from a plug-in" }, lines);
+            Assert.Equal(new object[] { "written while initializing", "hello from a plug-in" }, lines);
         }
     }
 }
