@@ -40,7 +40,7 @@ namespace SYRIRIA.Tests
 
         private static Tracer Trace(params uint[] words)
         {
-            Tracer tracer = new Tracer(Bytes(words), 0x80000000, new uint[] { (uint)words.Length * 4, 0, 0, 0 });
+            Tracer tracer = new Tracer(Bytes(words), 0x80000000, new uint[] { (uint)words.Length * 4, 0x10, 0, 0 });
             tracer.Run();
             return tracer;
         }
@@ -68,6 +68,19 @@ namespace SYRIRIA.Tests
                 tracer.Symbols.Select(s => s.Name).OrderBy(n => n, StringComparer.Ordinal));
             Assert.Equal(new[] { "80000008 R_MIPS_HI16 data_80000040", "8000000C R_MIPS_LO16 data_80000040", "80000020 R_MIPS_26 func_80000038" },
                 tracer.Relocations.OrderBy(r => r.Location).Select(r => string.Format("{0:X8} {1} {2}", r.Location, r, r.Symbol)));
+            Assert.Equal(0u, tracer.Symbols.Single(s => s.Name == "func_80000038").Flags & SYRIRIA.Elf.Symbol.FlagValues.IsExternal);
+            Assert.Equal(".data", tracer.GetSection(0x80000048).Name);
+        }
+
+        [Fact]
+        public void Run_RunsDelaySlotsOnce_AndEndsOnlyAtAReturnNoBranchPasses()
+        {
+            // A sw $s0 in a beq's delay slot; then a function whose beq jumps past its first jr $ra.
+            Function saves = Assert.Single(Trace(0x27BDFFE0, 0xAFBF001C, 0x10800002, 0xAFB00018, 0, 0x8FBF001C, 0x03E00008, 0x27BD0020).Functions);
+            Function early = Assert.Single(Trace(0x10A00003, 0, 0x03E00008, 0, 0x03E00008, 0).Functions);
+
+            Assert.Equal(0x80000020u, saves.AddressEnd);
+            Assert.Equal(0x80000018u, early.AddressEnd);
         }
 
         [Fact]

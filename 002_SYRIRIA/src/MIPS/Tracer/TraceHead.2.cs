@@ -103,6 +103,9 @@ namespace SYRIRIA.MIPS.Tracer
 		
 		public bool BranchPrerequisite()
 		{
+			// The target is read before the delay slot replaces the current instruction.
+			uint target = CurBranchTarget;
+			
 			// The delay slot runs before the branch is noted, as on the hardware.
 			if(!ProcessDelaySlot())
 			{
@@ -111,7 +114,7 @@ namespace SYRIRIA.MIPS.Tracer
 			
 			// Raises the function's upper bound to the branch target, so the trace keeps going
 			// past the branch.
-			Function.MaxAddress = CurBranchTarget;
+			Function.MaxAddress = target;
 			
 			return true;
 		}

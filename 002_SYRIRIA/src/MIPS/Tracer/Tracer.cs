@@ -34,8 +34,9 @@ namespace SYRIRIA.MIPS.Tracer
         private Hinttab hints = new Hinttab();
         /// <summary>
         /// All four sections start at 0x80000000 with size 0. SetEntryPoint places .text, and the
-        /// sizes fix the rest. ImageCeiling is the end of .bss, index 3, so the order text, data,
-        /// rodata, bss is relied on by index throughout.
+        /// sizes fix the rest: each section starts where the one before it ends. ImageCeiling is the
+        /// end of .bss, index 3, so the order text, data, rodata, bss is relied on by index
+        /// throughout.
         /// </summary>
         private Sectab sections = new Sectab()
         {
@@ -328,9 +329,9 @@ namespace SYRIRIA.MIPS.Tracer
 		public void SetEntryPoint(uint address) { sections[0].AddressStart = address; }
 		public uint GetTextSize() { return sections[0].Size; }
 		public void SetTextSize(uint size) { sections[0].Size = size; }
-		public void SetDataSize(uint size) { sections[1].Size = size; }
-		public void SetRodataSize(uint size) { sections[2].Size = size; }
-		public void SetBssSize(uint size) { sections[3].Size = size; }
+		public void SetDataSize(uint size) { sections[1].AddressStart = sections[0].AddressEnd; sections[1].Size = size; }
+		public void SetRodataSize(uint size) { sections[2].AddressStart = sections[1].AddressEnd; sections[2].Size = size; }
+		public void SetBssSize(uint size) { sections[3].AddressStart = sections[2].AddressEnd; sections[3].Size = size; }
 		public void SetSectionSizes(uint[] sizes) { SetTextSize(sizes[0]); SetDataSize(sizes[1]); SetRodataSize(sizes[2]); SetBssSize(sizes[3]); }
 		/// <summary>
 		/// .bss is left out because it takes no bytes in the binary. For example, sizes 0x100,
@@ -779,12 +780,14 @@ namespace SYRIRIA.MIPS.Tracer
         	if(!head.ProcessDelaySlot())
         		return false;
         	
-        	// Only jr ra ends the function. A jump through any other register, such as a jump
-        	// table, lets the trace continue.
+        	// Only jr ra ends the function, and only where no branch reaches past the return and its
+        	// delay slot. A jump through any other register, such as a jump table, lets the trace
+        	// continue.
         	if(insn.RS == (uint)RegShorthand.RA)
         	{
         		head.Function.AddReturnAddress(head.PC);
-        		keep_going = false;
+        		if(head.Function.MaxAddress < head.PC + 8)
+        			keep_going = false;
         	}
         	head.Regs.ReadyGprOperation(insn.RS, insn, InsnID.JALR, RegisterState.Keep, RegUse.Read);
         	head.AdvancePC();
@@ -817,6 +820,7 @@ namespace SYRIRIA.MIPS.Tracer
         	head.NoteBranchTarget(target);
         	head.Regs.ReadyGprOperation(insn.RS, insn, id, RegisterState.Keep, RegUse.Read);
         	head.Regs.ReadyGprOperation(insn.RT, insn, id, RegisterState.Keep, RegUse.Read);
+        	head.AdvancePC();
         	return true;
         }
         
@@ -830,6 +834,7 @@ namespace SYRIRIA.MIPS.Tracer
         	head.NoteBranchTarget(target);
         	head.Regs.ReadyGprOperation(insn.RS, insn, id, RegisterState.Keep, RegUse.Read);
         	head.Regs.ReadyGprOperation(insn.RT, insn, id, RegisterState.Keep, RegUse.Read);
+        	head.AdvancePC();
         	return true;
         }
         
@@ -842,6 +847,7 @@ namespace SYRIRIA.MIPS.Tracer
         	
         	head.NoteBranchTarget(target);
         	head.Regs.ReadyGprOperation(insn.RS, insn, id, RegisterState.Keep, RegUse.Read);
+        	head.AdvancePC();
         	return true;
         }
         
@@ -854,6 +860,7 @@ namespace SYRIRIA.MIPS.Tracer
         	
         	head.NoteBranchTarget(target);
         	head.Regs.ReadyGprOperation(insn.RS, insn, id, RegisterState.Keep, RegUse.Read);
+        	head.AdvancePC();
         	return true;
         }
     }
