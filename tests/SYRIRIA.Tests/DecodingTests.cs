@@ -74,15 +74,22 @@ namespace SYRIRIA.Tests
                 "    jr          $ra" + nl +
                 "    addiu       $sp, $sp, 24" + nl + nl,
                 Block.StringBlock(top));
+
+            // A loop that ends where the block around it ends: the return after it is the top's.
+            flow = new CFlow(0x80000000, new uint[] { 0x10800004, 0, 0x24A5FFFF, 0x14A0FFFE, 0, 0x03E00008, 0 }.Select(w => new Instruction(w)).ToList());
+            flow.Perform();
+            Assert.Equal(new uint[] { 0x10800004, 0, 0x03E00008, 0 }, flow.Result.Entities.Where(e => e.IsInstruction).Select(e => e.EntityInstruction.Word));
         }
 
         [Fact]
-        public void Disassembler_GivesUnnamedWordsInDataForm()
+        public void Disassembler_NamesBc1f_AndGivesUnnamedWordsInDataForm()
         {
             DisassemblerOutput o = new Disassembler().Disassemble(0x80000000, new Instruction(0x70000000));
+            DisassemblerOutput bc1f = new Disassembler().Disassemble(0x80000000, new Instruction(0x45000003));
 
             Assert.Equal(".word", o.Opcode);
             Assert.Equal("0x70000000", o.Operands);
+            Assert.Equal("bc1f 0x80000010", bc1f.Opcode + " " + bc1f.Operands);
         }
     }
 }

@@ -58,6 +58,7 @@ namespace SYRIRIA.Tests
             }
             Match found = Assert.Single(loaded.SearchSlow(0x80001000, TracerTests.Bytes(b)));
             Assert.Equal("0x8000100C = 0x80000000", found.ToString());
+            Assert.Empty(loaded.SearchSlow(0x80001000, TracerTests.Bytes(0, a[0])));
             Match matched = Assert.Single(made.GetMatches(new Generator().CreateManager(0x80001000, Insns(b))));
             Assert.Equal(0x8000100Cu, matched.Address);
         }
@@ -73,10 +74,13 @@ namespace SYRIRIA.Tests
                 0,
                 0x03E00008, 0, // jr $ra
             });
+            // A backward j after a noted return ends the function with its delay slot.
+            Segregator loop = new Segregator(0x80000000, new uint[] { 0x10800003, 0, 0x03E00008, 0, 0x2484FFFF, 0x08000000, 0, 0x03E00008, 0 });
 
             List<Segregator.FunctionRange> ranges = segregator.Segregate();
 
             Assert.Equal(new[] { "0x80000000 - 0x80000018; 24b", "0x8000001C - 0x80000024; 8b" }, ranges.Select(r => r.ToString()));
+            Assert.Equal(new[] { "0x80000000 - 0x8000001C; 28b", "0x8000001C - 0x80000024; 8b" }, loop.Segregate().Select(r => r.ToString()));
         }
 
         [Fact]
@@ -120,6 +124,7 @@ namespace SYRIRIA.Tests
             Assert.Equal(new uint[] { 0x3C048012, 0x24843456, 0x0C000010, 0 }, fp.Instructions.Select(i => i.Word));
             Database.Variant variant = Assert.Single(fp.GetVariants());
             Assert.Equal(7, variant.Id);
+            Assert.Equal(new[] { 7, 7, 7 }, variant.GetRelocations().Select(r => r.VariantId));
             Assert.Equal(new[] { "80000040 callee", "80123456 table" },
                 variant.GetAdditionalSymbols(fp.Instructions).Select(s => string.Format("{0:X8} {1}", s.Address, s.Name)));
         }

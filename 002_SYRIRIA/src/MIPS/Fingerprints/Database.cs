@@ -206,6 +206,7 @@ namespace SYRIRIA.MIPS.Fingerprints
 					reloc.Symbol     = reader.GetString(2);
 					reloc.Value      = (UInt32)(reader.GetInt32(3));
 					reloc.Type       = reader.GetInt32(4);
+					reloc.VariantId  = _id;
 					
 					relocXXX.Add(reloc);
 				}

@@ -99,11 +99,12 @@ namespace SYRIRIA.MIPS.Fingerprints
 
 		/// <summary>
 		/// Length counts bytes, so the loop moves one word per step. A masked mismatch returns
-		/// false at once, and reaching the end of data also ends the loop, which then returns true
-		/// for the words that fit.
+		/// false at once, and a fingerprint that does not fit in the data from offset is no match.
 		/// </summary>
 		public bool Match(byte[] data, int offset)
 		{			
+			if (offset + Length > data.Length)
+				return false;
 			for (int i = 0; i < Length && offset < data.Length; i += 4, offset += 4)
 			{
 				Instruction compareInsn = new Instruction(data, offset);

@@ -133,14 +133,15 @@ namespace SYRIRIA.MIPS.FunctionSegregator
 
         /// <summary>
         /// Forces the top bit into the target, so 0x00012340 becomes 0x80012340. A backward jump
-        /// that follows a noted return, once the PC is past the furthest target, ends the function.
-        /// Any other jump only extends MaxPC.
+        /// that follows a noted return, once the PC is past the furthest target, ends the function,
+        /// and MaxPC then covers the jump and its delay slot. Any other jump only extends MaxPC.
         /// </summary>
         private void Jump()
         {
             uint target = _current.Target | 0x80000000;
             if (target < _pc && _have_return && _pc > _max_pc)
             {
+                MaxPC = _pc + 8;
                 _done = true;
                 return;
             }

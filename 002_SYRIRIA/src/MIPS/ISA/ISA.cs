@@ -52,7 +52,7 @@ namespace SYRIRIA.MIPS.ISA
         C_F_D, C_UN_D, C_EQ_D, C_UEQ_D, C_OLT_D, C_ULT_D, C_OLE_D, C_ULE_D,
         C_SF_D, C_NGLE_D, C_SEQ_D, C_NGL_D, C_LT_D, C_NGE_D, C_LE_D, C_NGT_D,
         CVT_S_W, CVT_D_W, CVT_S_L, CVT_D_L,
-        BC1C, BC1T, BC1FL, BC1TL,
+        BC1F, BC1T, BC1FL, BC1TL,
         TLBR, TLBWI, TLBWR, TLBP, ERET,
     }
 

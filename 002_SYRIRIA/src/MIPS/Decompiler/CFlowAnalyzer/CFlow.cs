@@ -114,9 +114,9 @@ namespace SYRIRIA.MIPS.Decompiler.CFlowAnalyzer
 
             while (_pc < _top.OffsetEnd)
             {
-                // Each pass climbs only one level, and the instruction at _pc is still added to
-                // the parent in the same pass. Reaching the end of the top block stops the walk.
-                if (_pc >= _current.OffsetEnd)
+                // Climbs until _pc is inside the current block, and the instruction at _pc is
+                // added there in the same pass. Reaching the end of the top block stops the walk.
+                while (_pc >= _current.OffsetEnd)
                 {
                     if (_current == _top)
                         return;

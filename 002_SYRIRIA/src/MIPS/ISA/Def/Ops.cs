@@ -20,7 +20,7 @@ namespace SYRIRIA.MIPS.ISA.Def
 			/// selects the likely form, which nullifies the delay slot when the branch is not
 			/// taken.
 			/// </summary>
-			BC1C = 0x00,
+			BC1F = 0x00,
 			BC1T = 0x01,
 			BC1FL = 0x02,
 			BC1TL = 0x03,
