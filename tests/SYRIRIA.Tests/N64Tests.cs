@@ -69,23 +69,26 @@ namespace SYRIRIA.Tests
         public void Overlay_ReadsSectionsAndRelocations()
         {
             string path = Write(TracerTests.Bytes(
-                0, 0,
+                0x3C018001, // 00 lui $at, 0x8001
+                0x8C280004, // 04 lw $t0, 4($at)
                 0x3C048001, // 08 lui $a0, 0x8001
                 0x2484FFF0, // 0C addiu $a0, $a0, -16
                 0x0C000008, // 10 jal 0x80000020
-                0, 0x03E00008, 0,
+                0xAC280008, // 14 sw $t0, 8($at)
+                0x03E00008, 0,
                 0x80000010, 0, 0, 0, // .data
-                // The trailer: the section sizes, four entries and the distance back to the sizes.
-                0x20, 0x10, 0, 0x10, 4,
-                0x45000008, 0x4600000C, 0x44000010, 0x82000000,
-                0x28));
+                // The trailer: the section sizes, seven entries and the distance back to the sizes.
+                0x20, 0x10, 0, 0x10, 7,
+                0x45000000, 0x46000004, 0x45000008, 0x4600000C, 0x44000010, 0x46000014, 0x82000000,
+                0x34));
 
             Overlay ovl = new Overlay(path, 0x80000000);
             File.Delete(path);
 
             Assert.Equal(new[] { ".text 80000000 80000020", ".data 80000020 80000030", ".rodata 80000030 80000030", ".bss 80000030 80000040" },
                 ovl.Sections.Select(s => string.Format("{0} {1:X8} {2:X8}", s.Name, s.AddressStart, s.AddressEnd)));
-            Assert.Equal(new[] { "R_MIPS_HI16 80000008 8000FFF0", "R_MIPS_LO16 8000000C 8000FFF0", "R_MIPS_26 80000010 80000020", "R_MIPS_32 80000020 80000010" },
+            Assert.Equal(new[] { "R_MIPS_HI16 80000000 80010004", "R_MIPS_LO16 80000004 80010004", "R_MIPS_HI16 80000008 8000FFF0", "R_MIPS_LO16 8000000C 8000FFF0",
+                    "R_MIPS_26 80000010 80000020", "R_MIPS_HI16 80000000 80010008", "R_MIPS_LO16 80000014 80010008", "R_MIPS_32 80000020 80000010" },
                 ovl.Relocations.Select(r => string.Format("{0} {1:X8} {2:X8}", r, r.Location, r.Target)));
         }
 
@@ -106,6 +109,11 @@ namespace SYRIRIA.Tests
 
             Assert.Equal(new[] { "Game One.Cheats: Infinite Lives(80012345 0009) Max Gold(81023456 FFFF,81023458 00FF)", "Game Two.Cheats: Moon Jump(D0123456 0020)" },
                 nemu.Games.Values.Select(g => g.Name + ": " + string.Join(" ", g.Cheats.Values.Select(c => c.Name + "(" + string.Join(",", c.Codes) + ")"))));
+            // A shorter file replaces the longer one whole.
+            nemu.Games.Remove("Game Two.Cheats");
+            nemu.WriteToIni();
+            nemu.Reload();
+            Assert.Equal(new[] { "Game One.Cheats" }, nemu.Games.Keys);
 
             NemuCheat.Game game = new NemuCheat(path).GetGame("Game One");
             NemuCheat.Cheat gold = game.GetCheat("Max Gold");

@@ -78,9 +78,7 @@ namespace SYRIRIA.Cheats
 		{
 			
 			FileInfo fi = new FileInfo(Path);
-			// Opens the existing file without truncating, so a shorter output leaves old bytes at
-			// its end.
-			StreamWriter w = new StreamWriter(fi.Open(FileMode.Open,FileAccess.ReadWrite,FileShare.ReadWrite));
+			StreamWriter w = new StreamWriter(fi.Open(FileMode.Create,FileAccess.ReadWrite,FileShare.ReadWrite));
 			
 			foreach(Game g in Games.Values)
 			{

@@ -133,14 +133,16 @@ namespace SYRIRIA.Zelda64
                     hi_16_value[w.RT] = w.Immediate << 16;
                     hi_16_address[w.RT] = sym;
                 }
-                else if (fixup == 6 && hi_16_value[w.RT] != 0)
+                else if (fixup == 6 && hi_16_value[w.RS] != 0)
                 {
-                    // The LO16 immediate is sign-extended before adding, so 0xFFF0 adds -16, and
-                    // the pair is emitted with the sum as both targets; a LO16 whose register has
-                    // no non-zero stored value emits nothing.
-                    hi_16_value[w.RT] += (uint)(short)w.Immediate;
-                    Relocation hi16 = new Relocation(5, hi_16_address[w.RT], hi_16_value[w.RT]);
-                    Relocation lo16 = new Relocation(6, sym, hi_16_value[w.RT]);
+                    // The LO16 is paired through its base or source register (RS), which holds
+                    // what the LUI loaded. The LO16 immediate is sign-extended before adding, so
+                    // 0xFFF0 adds -16, and the pair is emitted with the sum as both targets; the
+                    // stored upper half stays for further LO16s off the same LUI. A LO16 whose
+                    // register has no non-zero stored value emits nothing.
+                    uint target = hi_16_value[w.RS] + (uint)(short)w.Immediate;
+                    Relocation hi16 = new Relocation(5, hi_16_address[w.RS], target);
+                    Relocation lo16 = new Relocation(6, sym, target);
                     _relocations.Add(hi16);
                     _relocations.Add(lo16);
                 }
