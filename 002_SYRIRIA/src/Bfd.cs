@@ -1,10 +1,10 @@
 /*
  * Binds a few libbfd functions through P/Invoke and mirrors native BFD structures and flag sets in
  * C#. The constructor opens a file for reading with bfd_openr, copies the native bfd structure it
- * gets back into the managed BfdWrapper.Bfd struct, and prints the file name that structure points
- * to. The Exception helper turns libbfd's last error code into a thrown exception. Vma and its
- * subclasses wrap 64-bit addresses and sizes with implicit conversions, and the nested Symbol and
- * Section classes hold BFD-shaped fields.
+ * gets back into the managed BfdWrapper.Bfd struct, closes the handle, and prints the file name
+ * that structure pointed to. The Exception helper turns libbfd's last error code into a thrown
+ * exception. Vma and its subclasses wrap 64-bit addresses and sizes with implicit conversions, and
+ * the nested Symbol and Section classes hold BFD-shaped fields.
  */
 namespace SYRIRIA
 {
@@ -96,26 +96,32 @@ namespace SYRIRIA
             // functions
             [DllImport("libbfd.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern IntPtr bfd_openr(string path, string target);
+            [DllImport("libbfd.dll", CallingConvention = CallingConvention.Cdecl)]
+            public static extern bool bfd_close(IntPtr abfd);
             /// <summary>
             /// Returns the code of the latest libbfd failure, which Exception() hands to bfd_errmsg
             /// to get the text.
             /// </summary>
             [DllImport("libbfd.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern uint bfd_get_error();
-            [DllImport("libbfd.dll", CallingConvention = CallingConvention.Cdecl)]
-            public static extern string bfd_errmsg(uint ecode);
             /// <summary>
-            /// In libbfd this gives the number of bytes needed for a section's relocation pointer
-            /// array, which is sized before bfd_canonicalize_reloc fills it.
+            /// The text is libbfd's own: Exception() copies it out and never frees it.
             /// </summary>
             [DllImport("libbfd.dll", CallingConvention = CallingConvention.Cdecl)]
-            public static extern long bfd_get_reloc_upper_bound(ref Bfd abfd, ref asection sec);
+            public static extern IntPtr bfd_errmsg(uint ecode);
+            /// <summary>
+            /// In libbfd this gives the number of bytes needed for a section's relocation pointer
+            /// array, which is sized before bfd_canonicalize_reloc fills it. Both return a native long,
+            /// which is 32 bits on Windows, so they are declared as int.
+            /// </summary>
+            [DllImport("libbfd.dll", CallingConvention = CallingConvention.Cdecl)]
+            public static extern int bfd_get_reloc_upper_bound(ref Bfd abfd, ref asection sec);
             /// <summary>
             /// In libbfd this fills the array with the section's relocations and returns how many
             /// it stored, or a negative value on error.
             /// </summary>
             [DllImport("libbfd.dll", CallingConvention = CallingConvention.Cdecl)]
-            public static extern long bfd_canonicalize_reloc(ref Bfd abfd, ref asection sec, ref arelent[] loc, ref asymbol[] syms);
+            public static extern int bfd_canonicalize_reloc(ref Bfd abfd, ref asection sec, ref arelent[] loc, ref asymbol[] syms);
         }
 
         // wrapper BFD class
@@ -127,7 +133,7 @@ namespace SYRIRIA
         /// </summary>
         void Exception()
         {
-            throw new Exception(BfdWrapper.bfd_errmsg(BfdWrapper.bfd_get_error()));
+            throw new Exception(Marshal.PtrToStringAnsi(BfdWrapper.bfd_errmsg(BfdWrapper.bfd_get_error())));
         }
 
         // Public constructors
@@ -143,6 +149,8 @@ namespace SYRIRIA
             // Reads the C string's bytes from the filename pointer up to the first zero byte; this
             // pointer dereference is why the constructor is marked unsafe.
             string s = new string((sbyte*)((BfdWrapper.Bfd)ob).filename);
+            // Nothing reads the handle after this, so it and its file are closed here.
+            BfdWrapper.bfd_close(bfdptr);
             Console.WriteLine(s);
         }
 

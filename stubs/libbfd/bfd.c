@@ -1,7 +1,8 @@
 /*
- * A stand-in for libbfd, not libbfd itself: only the three functions that SYRIRIA's Bfd class
- * calls (bfd_openr, bfd_get_error, bfd_errmsg). bfd_openr opens the file for reading and hands back
- * a structure laid out as Bfd.BfdWrapper.Bfd reads it; it reads no object format. Build it as
+ * A stand-in for libbfd, not libbfd itself: only the functions that SYRIRIA's Bfd class calls
+ * (bfd_openr, bfd_close, bfd_get_error, bfd_errmsg). bfd_openr opens the file for reading and
+ * hands back a structure laid out as Bfd.BfdWrapper.Bfd reads it; it reads no object format.
+ * bfd_close closes the file and frees the structure. Build it as
  *   gcc -shared -fPIC -o libbfd.dll.so bfd.c
  * so that DllImport("libbfd.dll") finds it on .NET.
  */
@@ -59,23 +60,33 @@ bfd_openr (const char *filename, const char *target)
   return abfd;
 }
 
+int
+bfd_close (bfd *abfd)
+{
+  int ok = fclose (abfd->iostream) == 0;
+
+  free ((char *) abfd->filename);
+  free (abfd);
+  return ok;
+}
+
 unsigned int
 bfd_get_error (void)
 {
   return last_error;
 }
 
-/* The caller's marshaller frees the returned text, so each call hands out its own copy. */
+/* As in libbfd, the text is not the caller's to free. */
 const char *
 bfd_errmsg (unsigned int error_code)
 {
   switch (error_code)
     {
     case bfd_error_no_error:
-      return strdup ("no error");
+      return "no error";
     case bfd_error_system_call:
-      return strdup (strerror (last_errno));
+      return strerror (last_errno);
     default:
-      return strdup ("invalid error code");
+      return "invalid error code";
     }
 }

@@ -7,7 +7,7 @@ namespace SYRIRIA.Tests
     public class BfdTests
     {
         [Fact]
-        public void Bfd_OpensAFileAndPrintsItsName_OrThrowsLibbfdsError()
+        public void Bfd_OpensAFilePrintsItsNameAndClosesIt_OrThrowsLibbfdsError()
         {
             string path = Path.GetTempFileName();
             TextWriter stdout = Console.Out;
@@ -16,6 +16,7 @@ namespace SYRIRIA.Tests
             try
             {
                 new Bfd(path, null);
+                Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), fd => new FileInfo(fd).LinkTarget == path);
             }
             finally
             {
