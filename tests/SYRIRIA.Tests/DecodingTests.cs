@@ -56,17 +56,17 @@ namespace SYRIRIA.Tests
             Block top = flow.Result;
             Assert.Equal(new[] { 0x80000008u, 0x8000001Cu }, top.Children.Select(b => b.OffsetStart));
             Assert.Equal(new[] { "$L80000008", "$L8000001C" }, top.Children.Select(b => b.Name));
-            Assert.Empty(top.Children[0].Entities);
+            Assert.Equal(new uint[] { 0x2484FFFF, 0x1480FFFE, 0 }, top.Children[0].Entities.Select(e => e.EntityInstruction.Word));
             Assert.Equal(0x24420001u, Assert.Single(top.Children[1].Entities).EntityInstruction.Word);
             string nl = System.Environment.NewLine;
             Assert.Equal(
                 nl +
                 "    addiu       $sp, $sp, -24" + nl +
                 "    addiu       $v0, $r0, 0" + nl +
-                "    addiu       $a0, $a0, -1" + nl +
-                "    bne         $a0, $r0, 0x80000008" + nl +
-                "    sll         $r0, $r0, 0" + nl +
-                nl + "    $L80000008:" + nl + nl +
+                nl + "    $L80000008:" + nl +
+                "        addiu       $a0, $a0, -1" + nl +
+                "        bne         $a0, $r0, 0x80000008" + nl +
+                "        sll         $r0, $r0, 0" + nl + nl +
                 "    beq         $a1, $r0, 0x80000020" + nl +
                 "    sll         $r0, $r0, 0" + nl +
                 nl + "    $L8000001C:" + nl +
@@ -79,6 +79,13 @@ namespace SYRIRIA.Tests
             flow = new CFlow(0x80000000, new uint[] { 0x10800004, 0, 0x24A5FFFF, 0x14A0FFFE, 0, 0x03E00008, 0 }.Select(w => new Instruction(w)).ToList());
             flow.Perform();
             Assert.Equal(new uint[] { 0x10800004, 0, 0x03E00008, 0 }, flow.Result.Entities.Where(e => e.IsInstruction).Select(e => e.EntityInstruction.Word));
+
+            // A loop around an if: the if's block moves into the loop's block with the body.
+            flow = new CFlow(0x80000000, new uint[] { 0x2484FFFF, 0x10A00002, 0, 0x24420001, 0x1480FFFB, 0, 0x03E00008, 0 }.Select(w => new Instruction(w)).ToList());
+            flow.Perform();
+            Block loop = Assert.Single(flow.Result.Children);
+            Assert.Same(loop, Assert.Single(loop.Children).Parent);
+            Assert.Equal(6, loop.Entities.Count);
         }
 
         [Fact]

@@ -42,6 +42,7 @@ namespace SYRIRIA.MIPS.Decompiler.CFlowAnalyzer
         {
             // Null for a block made with the parameterless constructor.
             get { return _parent; }
+            set { _parent = value; }
         }
         public List<Block> Children
         {
@@ -156,7 +157,7 @@ namespace SYRIRIA.MIPS.Decompiler.CFlowAnalyzer
             // blank lines.
             return ret + Environment.NewLine;
         }
-        private static int CountInstructions(Block b)
+        internal static int CountInstructions(Block b)
         {
             int n = 0;
             foreach (BlockEntity i in b.Entities)

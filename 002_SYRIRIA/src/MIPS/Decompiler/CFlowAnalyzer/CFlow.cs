@@ -2,8 +2,9 @@
  * Splits a contiguous list of decoded MIPS instructions, starting at a given address, into a tree
  * of Blocks. Skeleton sends branch opcodes to Branch and everything else to Default, and both add
  * the instruction to the current block. A branch whose target lies inside the current block opens
- * a child block that covers the branch's range, and Perform climbs back to the parent once the pc
- * passes that child's end. Build the object, call Perform, then read Result.
+ * a child block that covers the branch's range (a loop's body moves into it), and Perform climbs
+ * back to the parent once the pc passes that child's end. Build the object, call Perform, then
+ * read Result.
  */
 using System.Collections.Generic;
 using SYRIRIA.MIPS.InterpreterSkeleton;
@@ -73,6 +74,27 @@ namespace SYRIRIA.MIPS.Decompiler.CFlowAnalyzer
                 {
                     newcurrent.OffsetStart = (uint)((long)_pc + _insn.BranchOffset);
                     newcurrent.OffsetEnd = (uint)(_pc + 8);
+
+                    // The loop body, the branch and its slot are in the parent already: they move
+                    // into the new block, which takes their place.
+                    int first = oldcurrent.Entities.Count - 1;
+                    for (int words = 0; words < (newcurrent.OffsetEnd - newcurrent.OffsetStart) / 4; )
+                    {
+                        BlockEntity e = oldcurrent.Entities[--first];
+                        words += e.IsBlock ? Block.CountInstructions(e.EntityBlock) : 1;
+                    }
+                    List<BlockEntity> body = oldcurrent.Entities.GetRange(first, oldcurrent.Entities.Count - 1 - first);
+                    oldcurrent.Entities.RemoveRange(first, body.Count);
+                    newcurrent.Entities.AddRange(body);
+                    foreach (BlockEntity e in body)
+                    {
+                        if (e.IsBlock)
+                        {
+                            oldcurrent.Children.Remove(e.EntityBlock);
+                            newcurrent.Children.Add(e.EntityBlock);
+                            e.EntityBlock.Parent = newcurrent;
+                        }
+                    }
                 }
                 else
                 {
