@@ -84,7 +84,7 @@ namespace SYRIRIA.Tests
         }
 
         [Fact]
-        public void Neutralizer_ClearsPlacedImmediatesAndJumpTargets_AndRecordsMasks()
+        public void Neutralizer_ClearsPlacedImmediatesAndJumpTargets_AndRecordsMasks_BlockByBlock()
         {
             Neutralizer neutralizer = new Neutralizer();
             neutralizer.SetInput(new uint[]
@@ -99,6 +99,12 @@ namespace SYRIRIA.Tests
 
             Assert.Equal(new uint[] { 0x3C040000, 0x24840000, 0x3C050000, 0x8CA60000, 0x3C071234, 0x0C000000 }, output.Instructions.Select(i => i.Word));
             Assert.Equal(new uint[] { 0xFFFF0000, 0xFFFF0000, 0xFFFF0000, 0xFFFF0000, 0xFFFFFFFF, 0xFC000000 }, output.Masks);
+
+            // A second block, from bytes or from words, is that block alone.
+            neutralizer.SetInput(new byte[] { 0x03, 0xE0, 0x00, 0x08 }, 0);
+            Assert.Equal(new uint[] { 0x03E00008 }, neutralizer.Neutralize().Instructions.Select(i => i.Word));
+            neutralizer.SetInput(new uint[] { 0x27BDFFE8 }, 0);
+            Assert.Equal(new uint[] { 0x27BDFFE8 }, neutralizer.Neutralize().Instructions.Select(i => i.Word));
         }
 
         [Fact]

@@ -4,8 +4,7 @@
  * in the constructor. The LUI handler remembers which instruction last loaded each register. A
  * later ADDIU, load or store that uses that register as its source or base then has the low 16
  * bits of both instructions cleared in place. Because the handlers share these fields, SetInput
- * must precede each Neutralize. The byte and word overloads append to the existing list rather
- * than replacing it.
+ * must precede each Neutralize. The byte and word overloads fill a new list each time.
  */
 using System.Collections.Generic;
 using SYRIRIA.MIPS.InterpreterSkeleton;
@@ -121,7 +120,8 @@ namespace SYRIRIA.MIPS.PdcNeutralizer {
         }
 
         public void SetInput(byte[] bytes, int offset) {
-            // Steps four bytes per word, starting at offset.
+            // Steps four bytes per word, starting at offset, into a new list.
+            input = new List<Instruction>();
             for (int i = 0; i + offset < bytes.Length; i += 4) {
                 input.Add(new Instruction(bytes, i + offset));
             }
@@ -129,6 +129,7 @@ namespace SYRIRIA.MIPS.PdcNeutralizer {
         }
 
         public void SetInput(uint[] words, int offset) {
+            input = new List<Instruction>();
             for (int i = 0; i + offset < words.Length; i++) {
                 input.Add(new Instruction(words[i + offset]));
             }
