@@ -51,6 +51,7 @@ namespace SYRIRIA.Tests
             foreach (Fingerprint f in made.Fingerprints.Values)
             {
                 Fingerprint l = loaded.Fingerprints[f.Md5];
+                Assert.True(l == f && l != null);
                 Assert.Equal(f.Names, l.Names);
                 Assert.Equal(f.Masks, l.Masks);
                 Assert.Equal(f.Instructions, l.Instructions);

@@ -123,14 +123,14 @@ namespace SYRIRIA.MIPS.Fingerprints
 		
 		/// <summary>
 		/// Compares Length and then each instruction in order; names, masks and relocations play no
-		/// part.
+		/// part. Null or an object of another type is never equal.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
 			Fingerprint self = this;
-			Fingerprint other = (Fingerprint)obj;
+			Fingerprint other = obj as Fingerprint;
 			
-			if (self.Length != other.Length)
+			if ((object)other == null || self.Length != other.Length)
 			{
 				return false;
 			}
@@ -149,16 +149,16 @@ namespace SYRIRIA.MIPS.Fingerprints
 		}
 		
 		/// <summary>
-		/// Both operators call Equals on the left operand.
+		/// Both operators go through object.Equals, which gives null == null and no throw on a null.
 		/// </summary>
 		public static bool operator == (Fingerprint f1, Fingerprint f2)
 		{
-			return f1.Equals(f2);
+			return Equals(f1, f2);
 		}
 		
 		public static bool operator != (Fingerprint f1, Fingerprint f2)
 		{
-			return !f1.Equals(f2);
+			return !Equals(f1, f2);
 		}
 		
 	}
