@@ -88,19 +88,20 @@ namespace SYRIRIA.Zelda64
 				
 				SYRIRIA.MIPS.ISA.Instruction op = new SYRIRIA.MIPS.ISA.Instruction( GetWord(address) );
 				
-				// A high-half entry is remembered per target register until the matching low half
-				// arrives.
+				// A high-half entry is remembered, shifted into the upper half as LUI loads it, per
+				// target register; each low half that uses that register as its base or source adds
+				// to it.
 				if(type == 5) // R_MIPS_HI16
 				{
-					reg_v0[op.RT] = op.Immediate;
+					reg_v0[op.RT] = op.Immediate << 16;
 					reg_v0d[op.RT] = address;
 				}
-				else if (type == 6 && reg_v0[op.RT] != 0) // R_MIPS_LO16
+				else if (type == 6 && reg_v0[op.RS] != 0) // R_MIPS_LO16
 				{
-					reg_v0[op.RT] = (uint)(reg_v0[op.RT] + (short)op.Immediate);
+					uint target = (uint)(reg_v0[op.RS] + (short)op.Immediate);
 					
-					Elf.Relocation o1 = new Elf.Relocation(5,reg_v0d[op.RT],reg_v0[op.RT]);
-					Elf.Relocation o2 = new Elf.Relocation(6,address,reg_v0[op.RT]);
+					Elf.Relocation o1 = new Elf.Relocation(5,reg_v0d[op.RS],target);
+					Elf.Relocation o2 = new Elf.Relocation(6,address,target);
 					_relocations.Add(o1);
 					_relocations.Add(o2);
 				}

@@ -37,7 +37,7 @@ namespace SYRIRIA.MIPS.Tracer
 			}
 			set
 			{
-				byte[] bytes = BitConverter.GetBytes(value);
+				byte[] bytes = BitConverter.GetBytes((float)value);
 				base.Value = BitConverter.ToUInt32(bytes,0);
 			}
 		}

@@ -91,13 +91,15 @@ namespace SYRIRIA.MIPS.Tracer
 
         #region METHODS
 		/// <summary>
-		/// Runs the delay slot first. If that DoOp result is false, nothing is recorded and false
-		/// is passed up; otherwise the function's MaxAddress is set from CurBranchTarget.
+		/// Reads CurBranchTarget, then runs the delay slot, which replaces the current instruction.
+		/// If that DoOp result is false, nothing is recorded and false is passed up; otherwise the
+		/// function's MaxAddress is set from the target read before.
 		/// </summary>
 		public bool BranchPrerequisite()
 		{
+			uint target = this.CurBranchTarget;
 			if (!ProcessDelaySlot()) return false;
-			this.Function.MaxAddress = this.CurBranchTarget;
+			this.Function.MaxAddress = target;
 			return true;
 		}
 
