@@ -48,7 +48,16 @@ namespace SYRIRIA.N64
 			// Reversed so that BitConverter on a little-endian host yields the word most
 			// significant byte first, as the identifiers are written.
 			byte[] le = new byte[4]{buf[3],buf[2],buf[1],buf[0]};
-			_endian = new RomEndian(BitConverter.ToUInt32(le, 0));
+			try
+			{
+				_endian = new RomEndian(BitConverter.ToUInt32(le, 0));
+			}
+			catch
+			{
+				// A file that is not a ROM is let go before the error reaches the caller.
+				_stream.Close();
+				throw;
+			}
 			// Must follow the endian setup, since the header reads its checksums through ReadWord.
 			_header = new RomHeader(this);
 		}

@@ -45,7 +45,16 @@ namespace SYRIRIA.N64
 
             // On a little-endian host, reversing the bytes makes ToUInt32 return buffer[0] as the
             // most significant byte, so RomEndian sees the first word in file order.
-            _endian = new RomEndian(BitConverter.ToUInt32(tmp, 0));
+            try
+            {
+                _endian = new RomEndian(BitConverter.ToUInt32(tmp, 0));
+            }
+            catch
+            {
+                // A file that is not a ROM is let go before the error reaches the caller.
+                _stream.Close();
+                throw;
+            }
 
             // The header is built only after _endian is set, so any reads it makes through this
             // ROM already use the detected byte order.

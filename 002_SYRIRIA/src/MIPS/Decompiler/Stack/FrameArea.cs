@@ -1,8 +1,8 @@
 /*
  * Groups stack-frame entities, each an offset, a size and opaque data, into named areas that
- * belong to a StackBuilder. An area's Offset follows the lowest entity offset added so far. Its
- * entity list is re-sorted by offset after every add, so Size can measure from that offset to the
- * end of the last entity.
+ * belong to a StackBuilder. An area's Offset is the lowest of a value set on it and the entity
+ * offsets added so far. Its entity list is re-sorted by offset after every add, so Size can
+ * measure from that offset to the end of the last entity.
  */
 using System;
 using System.Collections.Generic;
@@ -18,8 +18,8 @@ namespace SYRIRIA.MIPS.Decompiler.Stack
 
         private int _offset;
         /// <summary>
-        /// This flag marks whether the first entity has arrived, because 0 is a valid offset and
-        /// can't mean unset.
+        /// This flag marks whether the offset has been set, by the first entity or by Offset,
+        /// because 0 is a valid offset and can't mean unset.
         /// </summary>
         private bool _offset_set;
 
@@ -42,7 +42,7 @@ namespace SYRIRIA.MIPS.Decompiler.Stack
         /// A value set here is still lowered by later AddEntity calls whose offset is smaller.
         /// </summary>
         public int Offset { get { return _offset; } set {
-            _offset = value; } }
+            _offset = value; _offset_set = true; } }
 
         public FrameArea(StackBuilder parent, AreaID id, string name)
         {

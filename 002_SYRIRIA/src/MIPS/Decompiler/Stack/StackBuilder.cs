@@ -1,9 +1,9 @@
 /*
  * Lays out one stack frame as five FrameArea objects, one per AreaID, all created in the
  * constructor so every lookup in _areas succeeds. SetStackSize records the frame size and moves
- * the outgoing-arguments area to that offset. Call it before NoteStackAccess, because while the
- * size is still 0 any positive offset outside incoming arguments throws. Each noted access becomes
- * a 4-byte entity in its area.
+ * the incoming-arguments area, which lies above the frame, to that offset. Call it before
+ * NoteStackAccess, because while the size is still 0 any positive offset outside incoming
+ * arguments throws. Each noted access becomes a 4-byte entity in its area.
  */
 namespace SYRIRIA.MIPS.Decompiler.Stack
 {
@@ -31,7 +31,7 @@ namespace SYRIRIA.MIPS.Decompiler.Stack
         public void SetStackSize(int size)
         {
             _size = size;
-            _areas[AreaID.OutgoingArguments].Offset = size;
+            _areas[AreaID.IncomingArguments].Offset = size;
         }
         /// <summary>
         /// Records an access to the stack in a specified area.
