@@ -25,10 +25,9 @@ namespace SYRIRIA.N64
 		
 		public override bool Equals(object obj)
 		{
-			RomEndian first = this;
 			RomEndian second = (RomEndian)obj;
 			
-			if (first == second)
+			if (this == second)
 				return true;
 			else
 				return false;

@@ -110,11 +110,10 @@ namespace SYRIRIA.MIPS.Fingerprints
 				Instruction compareInsn = new Instruction(data, offset);
 				// The buffer word is ANDed with its mask and must then equal the stored word
 				// exactly; mask 0xFC000000, for example, keeps only the top six bits.
-				uint loWordCmp = (uint)compareInsn & masks[i / 4];
-				uint hiWord = (uint)insns[i / 4];
-				uint mask = masks[i / 4];
+				uint maskedWord = (uint)compareInsn & masks[i / 4];
+				uint storedWord = (uint)insns[i / 4];
 				
-				if ( loWordCmp != hiWord)
+				if ( maskedWord != storedWord)
 					return false;
 			}
 			
@@ -127,19 +126,18 @@ namespace SYRIRIA.MIPS.Fingerprints
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			Fingerprint self = this;
 			Fingerprint other = obj as Fingerprint;
 			
-			if ((object)other == null || self.Length != other.Length)
+			if ((object)other == null || Length != other.Length)
 			{
 				return false;
 			}
 			
 			int i = 0;
 			
-			for (int len = self.Instructions.Length; i < len; i++) 
+			for (int len = Instructions.Length; i < len; i++) 
 			{
-				if (self.Instructions[i] != other.Instructions[i])
+				if (Instructions[i] != other.Instructions[i])
 				{
 					return false;
 				}
