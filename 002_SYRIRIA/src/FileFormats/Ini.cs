@@ -17,9 +17,9 @@ namespace SYRIRIA.FileFormats
                 // Only the first '=' splits the line, so a value may contain '='. For example, "a
                 // = b=c" gives name "a" and value "b=c". A line with no '=' makes IndexOf return
                 // -1, and Substring then throws.
-                int valuestr = line.IndexOf('=');
-                string key = line.Substring(0, valuestr);
-                string value = line.Substring(valuestr + 1);
+                int separator = line.IndexOf('=');
+                string key = line.Substring(0, separator);
+                string value = line.Substring(separator + 1);
                 key = key.Trim();
                 value = value.Trim();
                 k = new Key(key, value);
@@ -171,10 +171,10 @@ namespace SYRIRIA.FileFormats
             foreach (KeyValuePair<string, Section> pair in _sections)
             {
                 Section s = pair.Value;
-                string len = s.ToString();
+                string text = s.ToString();
                 // Sections whose text is empty, such as a root with no keys, are skipped so no
                 // blank block is written.
-                if (len.Length >= 1)
+                if (text.Length >= 1)
                 {
                     ret += s.ToString() + System.Environment.NewLine;
                 }
@@ -191,14 +191,14 @@ namespace SYRIRIA.FileFormats
             // The file is opened for reading and writing and shared both ways. The stream is
             // closed when the StreamReader below is disposed.
             FileStream fs = info.Open(FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
-            using (StreamReader reader = new StreamReader(fs as Stream))
+            using (StreamReader reader = new StreamReader(fs))
             {
                 Path = path;
                 string line;
                 // The root section is created first so that keys above the first header still have
                 // a section to go into.
                 _sections[""] = new Section("");
-                Section indexer = _sections[""];
+                Section current = _sections[""];
 
                 while ((line = reader.ReadLine()) != null)
                 {
@@ -220,13 +220,13 @@ namespace SYRIRIA.FileFormats
                     else if (str[0] == '[')
                     {
                         // Later keys go to this new section until the next header.
-                        indexer = Section.FromLine(str);
-                        AddSection(indexer);
+                        current = Section.FromLine(str);
+                        AddSection(current);
                     }
                     else
                     {
                         Key k = Key.FromLine(str);
-                        indexer.AddKey(k);
+                        current.AddKey(k);
                     }
                 }
             }

@@ -193,7 +193,7 @@ namespace SYRIRIA.MIPS.Fingerprints
 				if (_relocs != null)
 					return _relocs;
 				
-				List<Relocation> relocXXX = new List<Relocation>();
+				List<Relocation> relocations = new List<Relocation>();
 				// Columns are read by position as address, id, symbol, value and type; address and
 				// value are reinterpreted from signed 32-bit.
 				SQLiteDataReader reader = _parent.Query("SELECT * FROM relocations WHERE variant_id = @id;", "@id", _id);
@@ -208,14 +208,14 @@ namespace SYRIRIA.MIPS.Fingerprints
 					reloc.Type       = reader.GetInt32(4);
 					reloc.VariantId  = _id;
 					
-					relocXXX.Add(reloc);
+					relocations.Add(reloc);
 				}
 				
 				reader.Close();
 				
-				_relocs = relocXXX;
+				_relocs = relocations;
 				
-				return relocXXX;
+				return relocations;
 			}
 			
 			/// <summary>
@@ -435,23 +435,23 @@ namespace SYRIRIA.MIPS.Fingerprints
 			if (_variants_md5.ContainsKey(f.Md5))
 				return _variants_md5[f.Md5];
 			
-			// kn records names already seen: when rows share a name, only the first one read
-			// becomes a variant. Rows 7 "A" and 9 "A" yield the single variant 7.
-			Hashtable kn = new Hashtable();
+			// known_names records names already seen: when rows share a name, only the first one
+			// read becomes a variant. Rows 7 "A" and 9 "A" yield the single variant 7.
+			Hashtable known_names = new Hashtable();
 			SQLiteDataReader reader = Query("SELECT * FROM variants WHERE fingerprint_id = @id;", "@id", f.ID);
 			
 			List<Variant> variants = new List<Variant>();
 			
 			while(reader.Read())
 			{
-				if (!kn.ContainsKey(reader.GetString(2)))
+				if (!known_names.ContainsKey(reader.GetString(2)))
 				{
 					Variant v = new Variant(this, reader.GetInt32(0), reader.GetInt32(1), reader.GetString(2), reader.GetString(3), reader.GetInt32(4));
 					_variants_id[v.Id] = v;
 					
 					variants.Add(v);
 					
-					kn.Add(v.Name, true);
+					known_names.Add(v.Name, true);
 				}
 			}
 			
