@@ -6,6 +6,8 @@
  */
 namespace SYRIRIA.Elf
 {
+    using SYRIRIA.MIPS;
+
     /// <summary>
     /// Represents an ELF section relocation. (.rel or .rela sections)
     /// </summary>
@@ -69,10 +71,10 @@ namespace SYRIRIA.Elf
             // not part of the text.
             switch (Type)
             {
-                case 2: return "R_MIPS_32";
-                case 5: return "R_MIPS_HI16";
-                case 6: return "R_MIPS_LO16";
-                case 4: return "R_MIPS_26";
+                case ABI.Relocations.R_MIPS_32: return "R_MIPS_32";
+                case ABI.Relocations.R_MIPS_HI16: return "R_MIPS_HI16";
+                case ABI.Relocations.R_MIPS_LO16: return "R_MIPS_LO16";
+                case ABI.Relocations.R_MIPS_26: return "R_MIPS_26";
                 default: return "(undefined)";
             }
         }

@@ -11,6 +11,7 @@ namespace SYRIRIA.Zelda64
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using SYRIRIA.MIPS;
     using SYRIRIA.MIPS.ISA;
     using SYRIRIA.Elf;
 
@@ -125,7 +126,7 @@ namespace SYRIRIA.Zelda64
                 // being relocated.
                 Instruction w = new Instruction(GetWord(sym));
 
-                if (fixup == 5) // R_MIPS_HI16:
+                if (fixup == ABI.Relocations.R_MIPS_HI16)
                 {
                     // HI16 only records the upper half it loads (the immediate shifted left 16, as
                     // LUI does) and its location under the instruction's RT register; nothing is
@@ -133,7 +134,7 @@ namespace SYRIRIA.Zelda64
                     hi_16_value[w.RT] = w.Immediate << 16;
                     hi_16_address[w.RT] = sym;
                 }
-                else if (fixup == 6 && hi_16_value[w.RS] != 0)
+                else if (fixup == ABI.Relocations.R_MIPS_LO16 && hi_16_value[w.RS] != 0)
                 {
                     // The LO16 is paired through its base or source register (RS), which holds
                     // what the LUI loaded. The LO16 immediate is sign-extended before adding, so
@@ -141,18 +142,18 @@ namespace SYRIRIA.Zelda64
                     // stored upper half stays for further LO16s off the same LUI. A LO16 whose
                     // register has no non-zero stored value emits nothing.
                     uint target = hi_16_value[w.RS] + (uint)(short)w.Immediate;
-                    Relocation hi16 = new Relocation(5, hi_16_address[w.RS], target);
-                    Relocation lo16 = new Relocation(6, sym, target);
+                    Relocation hi16 = new Relocation(ABI.Relocations.R_MIPS_HI16, hi_16_address[w.RS], target);
+                    Relocation lo16 = new Relocation(ABI.Relocations.R_MIPS_LO16, sym, target);
                     _relocations.Add(hi16);
                     _relocations.Add(lo16);
                 }
-                else if (fixup == 4) // R_MIPS_26:
+                else if (fixup == ABI.Relocations.R_MIPS_26)
                 {
                     // The jump's Target field with the top bit set becomes the relocation target.
                     Relocation j = new Relocation(fixup, sym, w.Target | 0x80000000);
                     _relocations.Add(j);
                 }
-                else if (fixup == 2) // R_MIPS_32
+                else if (fixup == ABI.Relocations.R_MIPS_32)
                 {
                     // For a plain 32-bit word the target is the stored word itself; any other type
                     // number is skipped.

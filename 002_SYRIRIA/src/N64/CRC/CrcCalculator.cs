@@ -84,8 +84,7 @@ namespace SYRIRIA.N64.CRC
 		{
 			int i, bootcode;
 			UInt32 seed;
-			uint TMP_CRC;
-			uint VAL, CKBIT;
+			uint CKBIT;
 			UInt32 t1,t2,t3,t4,t5,t6;
 			UInt32 C100;
 			uint[] crc = new uint[2];
@@ -97,22 +96,20 @@ namespace SYRIRIA.N64.CRC
 			{
 				case 6101:
 				// 6101 shares the 6102 seed.
-				case 6102: seed = 0xF8CA4DDC;
+				case 6102: seed = BootCode.CIC6102;
 				break;
 					
-				case 6103: seed = 0xA3886759;
+				case 6103: seed = BootCode.CIC6103;
 				break;
 					
-				case 6105: seed = 0xDF26F436;
+				case 6105: seed = BootCode.CIC6105;
 				break;
 					
-				case 6106: seed = 0x1FEA617A;
+				case 6106: seed = BootCode.CIC6106;
 				break;
 				
 				default: throw new Exception(String.Format("Unknown bootcode {0}",bootcode));
 			}
-
-			TMP_CRC = seed; 
 
 			t1 = seed;
 			t2 = seed;
@@ -129,8 +126,7 @@ namespace SYRIRIA.N64.CRC
 
 			for (i = 0; i < data.Length; i += 4) 
 			{
-				VAL = GetWord(data,i);
-			    C100 = VAL;
+			    C100 = GetWord(data,i);
 			    
 			    // An unsigned add that wraps is smaller than t1, which is how the carry into t2 is
 			    // detected.
