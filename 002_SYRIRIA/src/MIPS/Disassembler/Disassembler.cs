@@ -105,8 +105,8 @@ namespace SYRIRIA.MIPS.Disassembler
                 case Ops.Main.CACHE:
                     return Hex(I.RT) + ", " + Signed(I.Immediate) + "(" + Gpr(I.Base) + ")";
             }
-            // The rest of the immediate forms: arithmetic below LDL (0x1A), loads and stores from it on.
-            if (I.Opcode < 0x1A)
+            // The rest of the immediate forms: arithmetic below LDL, loads and stores from it on.
+            if (I.Opcode < (uint)Ops.Main.LDL)
                 return Gpr(I.RT) + ", " + Gpr(I.RS) + ", " + Signed(I.Immediate);
             return Gpr(I.RT) + ", " + Signed(I.Immediate) + "(" + Gpr(I.Base) + ")";
         }
@@ -146,7 +146,7 @@ namespace SYRIRIA.MIPS.Disassembler
                     return "";
             }
             // MULT to DDIVU and TEQ compare or multiply two sources; the rest write RD.
-            if (I.Func < 0x20 || I.Func == (uint)Ops.Special.TEQ)
+            if (I.Func < (uint)Ops.Special.ADD || I.Func == (uint)Ops.Special.TEQ)
                 return Gpr(I.RS) + ", " + Gpr(I.RT);
             return Gpr(I.RD) + ", " + Gpr(I.RS) + ", " + Gpr(I.RT);
         }

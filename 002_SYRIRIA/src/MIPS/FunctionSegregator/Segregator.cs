@@ -159,7 +159,7 @@ namespace SYRIRIA.MIPS.FunctionSegregator
         /// </summary>
         private void JR()
         {
-            if (_current.RS == 31)
+            if (_current.RS == RegShorthand.RA)
             {
                 if (MaxPC < _pc + 8)
                 {
@@ -204,17 +204,17 @@ namespace SYRIRIA.MIPS.FunctionSegregator
         #endregion
 
         /// <summary>
-        /// pos indexes _input for the current word, and pos2 marks where the current range began. A
-        /// range still open when the input runs out is not added to the output. Because _pc is left
-        /// at or past end, a second call returns the same list without doing further work.
+        /// pos indexes _input for the current word, and range_start marks where the current range
+        /// began. A range still open when the input runs out is not added to the output. Because _pc
+        /// is left at or past end, a second call returns the same list without doing further work.
         /// </summary>
         public List<FunctionRange> Segregate()
         {
            
             int pos = 0;
-            int pos2 = 0;
+            int range_start = 0;
 
-            uint end = (uint)((uint)_pc + (_input.Count * 4));
+            uint end = (uint)(_pc + (_input.Count * 4));
            
             FunctionRange r = new FunctionRange(_pc, _pc);
 
@@ -229,7 +229,7 @@ namespace SYRIRIA.MIPS.FunctionSegregator
                 {
                     // Steps to MaxPC, clamped to the input's end. For a range from 0x80001000
                     // whose return at 0x80001010 set MaxPC to 0x80001018, End becomes 0x80001018
-                    // and Size is 24 bytes, so six instructions are copied starting at pos2.
+                    // and Size is 24 bytes, so six instructions are copied from range_start.
                     while (_pc < MaxPC && _pc < end)
                     {
                         _pc += 4;
@@ -242,7 +242,7 @@ namespace SYRIRIA.MIPS.FunctionSegregator
                     
                     for (int i = 0; i < r.Size / 4; i++)
                     {
-                        r.Stream.Add(_input[pos2 + i]);
+                        r.Stream.Add(_input[range_start + i]);
                     }
 
                     _output.Add(r);
@@ -266,7 +266,7 @@ namespace SYRIRIA.MIPS.FunctionSegregator
                     System.Array.Clear(_have_lui, 0, 32);
                     System.Array.Clear(_have_built_value, 0, 32);
                     
-                    pos2 = pos;
+                    range_start = pos;
                     r = new FunctionRange(_pc, _pc);
                     MaxPC = 0;
                     

@@ -130,7 +130,7 @@ namespace SYRIRIA.MIPS.Tracer
 				Function.AddSubCall( target );	
 				
 				Symbol sym = Tracer.AddFunctionSymbol(target);
-				Relocation relo = new Relocation((uint)ABI.Relocations.R_MIPS_26,PC,sym.Name);
+				Relocation relo = new Relocation(ABI.Relocations.R_MIPS_26,PC,sym.Name);
 				Tracer.AddRelocation(relo,sym);
 		}
 		
@@ -146,7 +146,7 @@ namespace SYRIRIA.MIPS.Tracer
 			Function.AddBranchTarget( target );
 			
 			Symbol sym = Tracer.AddBranchSymbol(target);
-			Relocation relo = new Relocation((uint)ABI.Relocations.R_MIPS_26,PC,sym.Name);
+			Relocation relo = new Relocation(ABI.Relocations.R_MIPS_26,PC,sym.Name);
 			Tracer.AddRelocation(relo,sym);
 		}
 		

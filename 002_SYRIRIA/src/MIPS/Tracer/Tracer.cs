@@ -433,8 +433,8 @@ namespace SYRIRIA.MIPS.Tracer
         public void AddHiLoPair(uint address, uint hiaddr, uint loaddr)
         {
         	SYRIRIA.Elf.Symbol sym = new SYRIRIA.Elf.Symbol(address, string.Format("data_{0:X8}", address), SYRIRIA.Elf.Symbol.FlagValues.IsAuto);
-        	SYRIRIA.Elf.Relocation rhi = new SYRIRIA.Elf.Relocation((uint)ABI.Relocations.R_MIPS_HI16, hiaddr, sym.Name);
-        	SYRIRIA.Elf.Relocation rlo = new SYRIRIA.Elf.Relocation((uint)ABI.Relocations.R_MIPS_LO16, loaddr, sym.Name);
+        	SYRIRIA.Elf.Relocation rhi = new SYRIRIA.Elf.Relocation(ABI.Relocations.R_MIPS_HI16, hiaddr, sym.Name);
+        	SYRIRIA.Elf.Relocation rlo = new SYRIRIA.Elf.Relocation(ABI.Relocations.R_MIPS_LO16, loaddr, sym.Name);
 
         	relocations.Add(hiaddr, rhi);
         	relocations.Add(loaddr, rlo);
@@ -572,7 +572,7 @@ namespace SYRIRIA.MIPS.Tracer
         	uint eff_ea = 0x0;
 
 			// A store of RA is recorded as the return-address save slot, not as a data store.
-			if(insn.RT == (uint)RegShorthand.RA)
+			if(insn.RT == RegShorthand.RA)
 			{
 				head.Function.Stack.NoteWriteRA((short)insn.Immediate, head.PC, insn);
 			}
@@ -587,7 +587,7 @@ namespace SYRIRIA.MIPS.Tracer
 			
 			// A store relative to SP is recorded as a register saved at that frame offset. An RA
 			// store goes to both the RA save and this record.
-			if(insn.Base == (uint)RegShorthand.SP)
+			if(insn.Base == RegShorthand.SP)
 			{
 				head.Function.Stack.NoteWriteReg((short)insn.Immediate, (int)insn.RT, head);
 			}
@@ -601,7 +601,7 @@ namespace SYRIRIA.MIPS.Tracer
         {
         	uint eff_ea = 0x0;
         	
-			if(insn.RT == (uint)RegShorthand.RA)
+			if(insn.RT == RegShorthand.RA)
 			{
 				head.Function.Stack.NoteReadRA((short)insn.Immediate, head.PC, insn);
 			}
@@ -686,7 +686,7 @@ namespace SYRIRIA.MIPS.Tracer
 			// An SP-to-SP adjustment is handed to the stack tracker as a frame allocation or
 			// release. SP is not tracked as a register value here, so no reference pair is ever
 			// built from it.
-			if(insn.RS == (uint)RegShorthand.SP && insn.RT == (uint)RegShorthand.SP)
+			if(insn.RS == RegShorthand.SP && insn.RT == RegShorthand.SP)
 			{
 				short adj = (short)insn.Immediate;
 				head.Function.Stack.StackRequest(adj, head.PC, insn);
@@ -741,21 +741,23 @@ namespace SYRIRIA.MIPS.Tracer
         	if(!head.ProcessDelaySlot())
         		return false;
         	
-        	head.Regs.ReadyGprOperation((uint)RegShorthand.RA, insn, InsnID.JAL, RegisterState.Defined, RegUse.Write);
+        	head.Regs.ReadyGprOperation(RegShorthand.RA, insn, InsnID.JAL, RegisterState.Defined, RegUse.Write);
         	// The return address is the instruction after the delay slot, which is PC + 8. The
         	// delay slot is processed first, so a failing slot stops the trace before any register
         	// is changed.
-        	head.Regs.gpr[(uint)RegShorthand.RA].Value = head.PC + 8;
+        	head.Regs.gpr[RegShorthand.RA].Value = head.PC + 8;
         	// A J-type target holds only the low 28 bits. The top bits come from the current PC
         	// segment. For example, target 0x00801234 in segment 0x80000000 calls 0x80801234.
         	head.NoteFunctionCall(insn.Target | head.PcSegment);
         	
         	// Return value registers are set by the callee
-        	foreach(uint reg in new uint[] { 2, 3 })
+        	foreach(uint reg in new uint[] { RegShorthand.V0, RegShorthand.V1 })
         		head.Regs.ReadyGprOperation(reg, insn, InsnID.JAL, RegisterState.Usable, RegUse.Implicit);
         	
         	// Caller-saved registers are clobbered by the call
-        	foreach(uint reg in new uint[] { 1, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 24, 25, 31 })
+        	foreach(uint reg in new uint[] { RegShorthand.AT, RegShorthand.A0, RegShorthand.A1, RegShorthand.A2,
+        		RegShorthand.A3, RegShorthand.T0, RegShorthand.T1, RegShorthand.T2, RegShorthand.T3, RegShorthand.T4,
+        		RegShorthand.T5, RegShorthand.T6, RegShorthand.T7, RegShorthand.T8, RegShorthand.T9, RegShorthand.RA })
         		head.Regs.ReadyGprOperation(reg, insn, InsnID.JAL, RegisterState.Undefined, RegUse.Implicit);
         	
         	head.AdvancePC();
@@ -783,7 +785,7 @@ namespace SYRIRIA.MIPS.Tracer
         	// Only jr ra ends the function, and only where no branch reaches past the return and its
         	// delay slot. A jump through any other register, such as a jump table, lets the trace
         	// continue.
-        	if(insn.RS == (uint)RegShorthand.RA)
+        	if(insn.RS == RegShorthand.RA)
         	{
         		head.Function.AddReturnAddress(head.PC);
         		if(head.Function.MaxAddress < head.PC + 8)

@@ -73,7 +73,7 @@ namespace SYRIRIA.MIPS.Decompiler.CFlowAnalyzer
                 if (_insn.BranchOffset < 0)
                 {
                     newcurrent.OffsetStart = (uint)((long)_pc + _insn.BranchOffset);
-                    newcurrent.OffsetEnd = (uint)(_pc + 8);
+                    newcurrent.OffsetEnd = _pc + 8;
 
                     // The loop body, the branch and its slot are in the parent already: they move
                     // into the new block, which takes their place.
@@ -98,7 +98,7 @@ namespace SYRIRIA.MIPS.Decompiler.CFlowAnalyzer
                 }
                 else
                 {
-                    newcurrent.OffsetStart = (uint)(_pc + 8);
+                    newcurrent.OffsetStart = _pc + 8;
                     newcurrent.OffsetEnd = (uint)((long)_pc + _insn.BranchOffset);
                 }
 
